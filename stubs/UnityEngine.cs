@@ -329,7 +329,7 @@ namespace UnityEngine
         public static string loadedLevelName { get; internal set; }
 
         // No store or browser opens here: the address is printed and kept.
-        public static string openedURL { get; private set; }
+        public static string openedURL;
 
         public static void OpenURL(string url)
         {
