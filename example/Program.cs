@@ -72,7 +72,7 @@ public static class Program
         SceneManager.LoadScene("MenuScene");
         new GameObject("GameController").AddComponent<GameController>();
         SoundManager sound = new GameObject("SoundManager").AddComponent<SoundManager>();
-        foreach (FieldInfo field in typeof(SoundManager).GetFields(AnyField))
+        foreach (FieldInfo field in typeof(SoundManager).GetFields())
         {
             if (field.FieldType == typeof(AudioSource))
             {
@@ -85,9 +85,10 @@ public static class Program
         MenuController menu = new GameObject("MenuController").AddComponent<MenuController>();
         foreach (string widget in Widgets)
         {
+            // The first four are shown at start; the exit and info panels and the dialog are hidden.
             GameObject item = new GameObject(widget);
             item.SetActive(Array.IndexOf(Widgets, widget) < 4);
-            typeof(MenuController).GetField(widget).SetValue(menu, item);
+            Set(menu, widget, item);
         }
         menu.setting = new GameObject("setting").AddComponent<Toggle>();
         foreach (string button in new[] { "Music", "Sound" })
