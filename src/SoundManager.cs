@@ -93,11 +93,10 @@ public class SoundManager : MonoBehaviour
             }
             if (GameController.instance.getSound() == 1)
             {
-                // TimerCounterSound is not unmuted here. After the menu or the sound-off branch
-                // has muted it, it stays muted in the game scene even with sound on.
                 EnemySound.mute = false;
                 ButtonClick.mute = false;
                 CollectTimeBoostSound.mute = false;
+                TimerCounterSound.mute = false;
                 LevelCompleteSound.mute = false;
                 LevelOutOfTimeSound.mute = false;
                 CoinCollectSound.mute = false;

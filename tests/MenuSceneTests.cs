@@ -295,5 +295,6 @@ public class MenuSceneTests
         Assert.True(sound.MenuBackgroundSound.mute);
         Assert.False(sound.LevelBackGroundSound.mute);
         Assert.False(sound.BombExplodeSound.mute);
+        Assert.False(sound.TimerCounterSound.mute);
     }
 }
