@@ -92,9 +92,7 @@ public class MenuController : MonoBehaviour
     {
         UIManager.MainScore = UIManager.Score + UIManager.LevelScore;
 
-        // GetKey stays true for every frame the key is held, so this branch can run on several
-        // frames from one press.
-        if (Input.GetKey(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape))
         {
             if (!IsOtherPanelOpen)
             {

@@ -206,6 +206,7 @@ namespace UnityEngine
                     coroutine.MoveNext();
                 }
             }
+            Input.heldBefore = new HashSet<KeyCode>(Input.held);
         }
     }
 
@@ -356,12 +357,14 @@ namespace UnityEngine
 
     public static class Input
     {
-        // The keys the host holds down in this frame.
+        // The keys the host holds down in this frame, and those it held in the frame before.
         public static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        internal static HashSet<KeyCode> heldBefore = new HashSet<KeyCode>();
 
-        public static bool GetKey(KeyCode key)
+        // True only in the frame the key goes down.
+        public static bool GetKeyDown(KeyCode key)
         {
-            return held.Contains(key);
+            return held.Contains(key) && !heldBefore.Contains(key);
         }
     }
 }

@@ -30,11 +30,13 @@ public class MenuSceneTests
         return menu;
     }
 
-    static void Escape()
+    // One press of Escape, held for the given frames, then let go for a frame.
+    static void Escape(int frames = 1)
     {
         Input.held.Add(KeyCode.Escape);
-        Engine.Frame();
+        Program.Frames(frames);
         Input.held.Clear();
+        Engine.Frame();
     }
 
     static int WidgetsShown(MenuController menu)
@@ -89,7 +91,7 @@ public class MenuSceneTests
     {
         MenuController menu = Menu();
         menu.setting.isOn = true;
-        Escape();
+        Escape(2);
         Assert.False(menu.setting.isOn);
         Assert.False(menu.ExitPanel.activeSelf);
         Escape();
