@@ -173,7 +173,7 @@ namespace UnityEngine
     /// <summary>
     /// The host's frame step. Each Frame moves the clock a fixed 1/60 s, calls Start once before a
     /// behaviour's first Update and Update on every live behaviour whose object is active, then
-    /// resumes the coroutines.
+    /// resumes the coroutines and notes the keys held for the next frame's GetKeyDown.
     /// </summary>
     public static class Engine
     {
