@@ -206,7 +206,8 @@ namespace UnityEngine
                     coroutine.MoveNext();
                 }
             }
-            Input.heldBefore = new HashSet<KeyCode>(Input.held);
+            Input.heldBefore.Clear();
+            Input.heldBefore.UnionWith(Input.held);
         }
     }
 
@@ -359,7 +360,7 @@ namespace UnityEngine
     {
         // The keys the host holds down in this frame, and those it held in the frame before.
         public static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-        internal static HashSet<KeyCode> heldBefore = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> heldBefore = new HashSet<KeyCode>();
 
         // True only in the frame the key goes down.
         public static bool GetKeyDown(KeyCode key)
