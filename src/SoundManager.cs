@@ -31,10 +31,10 @@ public class SoundManager : MonoBehaviour
 
     void Awake()
     {
-        MakeSingleTone();
+        MakeSingleton();
     }
 
-    void MakeSingleTone()
+    void MakeSingleton()
     {
         // A duplicate created when a scene reloads destroys itself, so the first instance and its
         // AudioSources survive scene changes.
