@@ -135,15 +135,15 @@ public class MenuController : MonoBehaviour
         }
         else
         {
-            int TempIndex = PlayerPrefs.GetInt("IsRateUs");
-            TempIndex--;
+            int playsLeft = PlayerPrefs.GetInt("IsRateUs");
+            playsLeft--;
             // This logs the stored value, which is the count before the decrement.
             Debug.Log("Rate Index : " + PlayerPrefs.GetInt("IsRateUs"));
 
             // Every third play after the first resets the counter to 3. The dialog is shown only
             // when online and not yet rated, and in that case the dialog's buttons load the scene
             // instead of this method.
-            if (TempIndex == 0)
+            if (playsLeft == 0)
             {
                 PlayerPrefs.SetInt("IsRateUs", 3);
                 if (isInterNetConnection)
@@ -165,7 +165,7 @@ public class MenuController : MonoBehaviour
             }
             else
             {
-                PlayerPrefs.SetInt("IsRateUs", TempIndex);
+                PlayerPrefs.SetInt("IsRateUs", playsLeft);
                 SceneManager.LoadScene("Loding");
             }
         }
